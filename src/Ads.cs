@@ -94,6 +94,7 @@ public class Ads : MonoBehaviour
 
         if (Advertisement.IsReady(adId))
         {
+            StartCoroutine(WaitForAd());
             Advertisement.Show(adId, options);
         }
     }

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+[System.Serializable]
+public class PauseMenuColors
+{
+    public Color ActiveColor;
+    public Color InactiveColor;
+}
