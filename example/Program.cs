@@ -22,8 +22,9 @@ Time.Run(Time.fixedDeltaTime);
 Console.WriteLine("Playing " + levels.CurrentLevelName);
 var countdownText = Object.FindObjectOfType<Countdown>().countdownTMP;
 string shown = null;
-for (int frame = 0; frame < 300; frame++, Time.Run(Time.fixedDeltaTime))
+for (int frame = 0; frame < 300; frame++)
 {
+    Time.Run(Time.fixedDeltaTime);
     if (countdownText.text != shown)
         Console.WriteLine("Countdown: " + (shown = countdownText.text));
 }

@@ -16,8 +16,7 @@ namespace UnityEngine.SceneManagement
 
     public static class SceneManager
     {
-        static readonly List<Scene> scenes = new List<Scene>();
-        static readonly List<Action> builders = new List<Action>();
+        static readonly List<(Scene scene, Action build)> scenes = new List<(Scene, Action)>();
         static Scene active;
         static int? pending;
 
@@ -26,15 +25,14 @@ namespace UnityEngine.SceneManagement
         // The host's call: registers the build's next scene.
         public static void AddScene(string name, Action build)
         {
-            scenes.Add(new Scene(name, scenes.Count));
-            builders.Add(build);
+            scenes.Add((new Scene(name, scenes.Count), build));
         }
 
         public static Scene GetActiveScene() => active;
 
         public static Scene GetSceneAt(int index) => active; // one scene is loaded at a time
 
-        public static void LoadScene(string sceneName) => Load(scenes.FindIndex(s => s.name == sceneName));
+        public static void LoadScene(string sceneName) => Load(scenes.FindIndex(s => s.scene.name == sceneName));
 
         public static void LoadSceneAsync(int sceneBuildIndex) => pending = sceneBuildIndex;
 
@@ -54,11 +52,11 @@ namespace UnityEngine.SceneManagement
             foreach (var gameObject in GameObject.scene.Where(g => !g.kept).ToList())
                 Object.Destroy(gameObject);
             var added = GameObject.sleeping = new List<Component>();
-            builders[index]();
+            scenes[index].build();
             GameObject.sleeping = null;
             foreach (var component in added)
                 GameObject.Call(component, "Awake");
-            active = scenes[index];
+            active = scenes[index].scene;
             sceneLoaded?.Invoke(active, LoadSceneMode.Single);
         }
     }

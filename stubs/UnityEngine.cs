@@ -27,7 +27,6 @@ namespace UnityEngine
             else if (obj is Component component && !component.destroyed)
             {
                 component.gameObject.components.Remove(component);
-                component.destroyed = true;
                 GameObject.Call(component, "OnDestroy");
             }
             obj.destroyed = true;
@@ -35,7 +34,7 @@ namespace UnityEngine
 
         public static void DontDestroyOnLoad(Object target) => (target as GameObject ?? ((Component)target).gameObject).kept = true;
 
-        public static T FindObjectOfType<T>() where T : Object => GameObject.scene.SelectMany(g => g.components).OfType<T>().FirstOrDefault();
+        public static T FindObjectOfType<T>() where T : Object => GameObject.AllComponents.OfType<T>().FirstOrDefault();
     }
 
     public class GameObject : Object
@@ -44,6 +43,7 @@ namespace UnityEngine
         internal static List<Component> sleeping; // while a scene is built: the components whose Awake waits
         internal readonly List<Component> components = new List<Component>();
         internal bool kept;
+        internal static IEnumerable<Component> AllComponents => scene.SelectMany(g => g.components);
         public string tag = "Untagged";
         public bool activeSelf { get; private set; } = true;
         public Transform transform { get; }
@@ -167,7 +167,7 @@ namespace UnityEngine
                 realTime += fixedDeltaTime;
                 gameTime += deltaTime;
                 SceneManagement.SceneManager.LoadPending();
-                var behaviours = GameObject.scene.SelectMany(g => g.components).OfType<MonoBehaviour>().ToList();
+                var behaviours = GameObject.AllComponents.OfType<MonoBehaviour>().ToList();
                 foreach (var behaviour in behaviours.Where(b => b && !b.started))
                 {
                     behaviour.started = true;
