@@ -37,7 +37,7 @@ public class AlphaButtonClickMask : MonoBehaviour, ICanvasRaycastFilter
     {
         Vector2 local;
         RectTransformUtility.ScreenPointToLocalPointInRectangle(_image.rectTransform, sp, eventCamera, out local);
-        Vector2 normalized = new Vector2(1.0f + local.x / _image.rectTransform.rect.width, 1.0f + local.y / _image.rectTransform.rect.height);
+        Vector2 normalized = new Vector2((local.x - _image.rectTransform.rect.x) / _image.rectTransform.rect.width, (local.y - _image.rectTransform.rect.y) / _image.rectTransform.rect.height);
         Vector2 textureCoord = new Vector2(_image.sprite.rect.x + (normalized.x * _image.sprite.rect.width),
                                         _image.sprite.rect.y + (normalized.y * _image.sprite.rect.height));
         textureCoord.x /= _image.sprite.texture.width;

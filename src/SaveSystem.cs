@@ -122,6 +122,10 @@ public class SaveSystem : MonoBehaviour
                         MigrateSaveFileV1ToV2(oldSaveFile);
                     }
                 }
+                catch (System.Runtime.Serialization.SerializationException)
+                {
+                    // an unreadable save file: the game starts from the defaults
+                }
             }
         }
         SetDefaults();

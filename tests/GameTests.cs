@@ -97,6 +97,11 @@ public class GameTests
         StartGame(folder);
         Assert.Equal(new[] { 2 }, Save.GetCompletedLevelIds());
         Assert.Equal(140, Save.GetTimeForLevel(2));
+
+        var path = Path.Combine(folder, "NetworkStatus.dat");
+        File.WriteAllBytes(path, File.ReadAllBytes(path)[..60]);
+        StartGame(folder);
+        Assert.False(Save.IsLevelUnlocked(2));
     }
 
     [Fact]
@@ -312,12 +317,13 @@ public class GameTests
         Assert.Contains("Ad shown", Show());
     }
 
-    static AlphaButtonClickMask ClickMask(Texture2D texture)
+    // The button's rect spans 0..2 by 0..1 on the screen, whatever its pivot.
+    static AlphaButtonClickMask ClickMask(Texture2D texture, float pivot = 1f)
     {
         var image = new GameObject("Button").AddComponent<Image>();
         image.sprite = Sprite.Create(texture, new Rect(0, 0, 2, 1), new Vector2(0.5f, 0.5f));
-        image.rectTransform.rect = new Rect(-2, -1, 2, 1);
-        image.rectTransform.position = new Vector3(2, 1, 0);
+        image.rectTransform.rect = new Rect(-2 * pivot, -pivot, 2, 1);
+        image.rectTransform.position = new Vector3(2 * pivot, pivot, 0);
         return image.gameObject.AddComponent<AlphaButtonClickMask>();
     }
 
@@ -326,10 +332,13 @@ public class GameTests
     {
         var texture = new Texture2D(2, 1);
         texture.SetPixel(0, 0, new Color(1, 1, 1, 1));
-        var mask = ClickMask(texture);
-        Assert.DoesNotContain("Error", Printed(() => Time.Run(Time.fixedDeltaTime)));
-        Assert.True(mask.IsRaycastLocationValid(new Vector2(0.5f, 0.5f), null));
-        Assert.False(mask.IsRaycastLocationValid(new Vector2(1.5f, 0.5f), null));
+        foreach (var pivot in new[] { 1f, 0.5f })
+        {
+            var mask = ClickMask(texture, pivot);
+            Assert.DoesNotContain("Error", Printed(() => Time.Run(Time.fixedDeltaTime)));
+            Assert.True(mask.IsRaycastLocationValid(new Vector2(0.5f, 0.5f), null));
+            Assert.False(mask.IsRaycastLocationValid(new Vector2(1.5f, 0.5f), null));
+        }
     }
 
     [Fact]
