@@ -20,7 +20,7 @@ public class CarTransformer : MonoBehaviour
         RCC.SpawnRCC(carPrefab, levelStartPosition.localPosition, levelStartPosition.localRotation, true, false, true);
         lastCheckpoint = levelStartPosition;
         Checkpoint.OnCheckpointEnter += CheckpointEntered;
-        Countdown.OnComplete += CoundownCompleted;
+        Countdown.OnComplete += CountdownCompleted;
         RespawnManager.OnRespawn += Respawn;
         Level.OnRestart += LevelRestart;
     }
@@ -28,12 +28,12 @@ public class CarTransformer : MonoBehaviour
     private void OnDestroy()
     {
         Checkpoint.OnCheckpointEnter -= CheckpointEntered;
-        Countdown.OnComplete -= CoundownCompleted;
+        Countdown.OnComplete -= CountdownCompleted;
         RespawnManager.OnRespawn -= Respawn;
         Level.OnRestart -= LevelRestart;
     }
 
-    private void CoundownCompleted()
+    private void CountdownCompleted()
     {
         Car.canControl = true;
     }
