@@ -57,6 +57,6 @@ public class Car : MonoBehaviour
 
     public Color GetBodyColor()
     {
-        return tempBodyMaterial.color; ;
+        return tempBodyMaterial.color;
     }
 }
