@@ -7,9 +7,9 @@ public class EventSystemChecker : MonoBehaviour
     {
         if (!FindObjectOfType<EventSystem>())
         {
-            var gameObject = new GameObject("EventSystem");
-            gameObject.AddComponent<EventSystem>();
-            var eventModule = gameObject.AddComponent<StandaloneInputModule>() as StandaloneInputModule;
+            var eventSystemObject = new GameObject("EventSystem");
+            eventSystemObject.AddComponent<EventSystem>();
+            var eventModule = eventSystemObject.AddComponent<StandaloneInputModule>();
             eventModule.forceModuleActive = true;
         }
     }
