@@ -45,19 +45,19 @@ public class Ads : MonoBehaviour
 
     public void ShowVoluntaryRewardVideo(Action callback)
     {
-        ShowAd(Ads.REWARDED_VIDEO_AD_ID, callback);
+        ShowAd(REWARDED_VIDEO_AD_ID, callback);
     }
 
     public void ShowVoluntaryVideo()
     {
-        ShowAd(Ads.VIDEO_AD_ID);
+        ShowAd(VIDEO_AD_ID);
     }
 
     public void ShowInvoluntaryVideo()
     {
         if (canShowAd)
         {
-            ShowAd(Ads.VIDEO_AD_ID);
+            ShowAd(VIDEO_AD_ID);
             ResetCounter();
         }
     }
@@ -66,7 +66,7 @@ public class Ads : MonoBehaviour
     {
         if (canShowAd)
         {
-            ShowAd(Ads.REWARDED_VIDEO_AD_ID, callback);
+            ShowAd(REWARDED_VIDEO_AD_ID, callback);
             ResetCounter();
         }
     }
